@@ -15,7 +15,7 @@ namespace TextEditor
         internal TabControl documentTabControl = new TabControl();
         internal ContextMenuStrip textBoxMenu = new ContextMenuStrip();
         internal List<EditorTab> appTabs = new List<EditorTab>();
-        internal ToolStripMenuItem richTextMenuItem = new ToolStripMenuItem("Rich Text");
+        private ToolStripMenuItem richTextMenuItem = new ToolStripMenuItem("Rich Text");
         private MenuStrip menu = new MenuStrip();
 
         public txtEditForm()
@@ -74,12 +74,12 @@ namespace TextEditor
             return this.appTabs.Find(tab => tab.IsSelected());
         }
 
-        internal void txtEditForm_Shown(object sender, EventArgs e)
+        private void txtEditForm_Shown(object sender, EventArgs e)
         {
             CurrentTab().updateNumberLabel();
         }
 
-        internal void documentTabControl_SelectedIndexChanged(object sender, EventArgs e)
+        private void documentTabControl_SelectedIndexChanged(object sender, EventArgs e)
         {
             foreach (EditorTab tab in appTabs)
             {
@@ -87,7 +87,7 @@ namespace TextEditor
             }
         }
 
-        internal void richTextMenuItem_CheckedChanged(object sender, EventArgs e)
+        private void richTextMenuItem_CheckedChanged(object sender, EventArgs e)
         {
             this.lineNumberTxt.Visible = !IsRichText();
             if (!IsRichText())
@@ -134,19 +134,6 @@ namespace TextEditor
             tab.FileName(path);
             tab.Title(Path.GetFileName(path));
             SaveFile(tab);
-        }
-
-        internal void CloseFile()
-        {
-            // Mono's tab control fails when the page it removes holds the focus.
-            this.documentTabControl.Focus();
-            CurrentTab().Remove();
-            // There is always a current document: the last one closed leaves a new one.
-            if (appTabs.Count == 0)
-            {
-                new EditorTab(this.documentTabControl, this.textBoxMenu, this.appTabs, this);
-            }
-            documentTabControl_SelectedIndexChanged(this, EventArgs.Empty);
         }
 
         internal void txtEditForm_Activated(object sender, EventArgs e)
@@ -201,7 +188,15 @@ namespace TextEditor
 
         private void closeMenuItem_Click(object sender, EventArgs e)
         {
-            CloseFile();
+            // Mono's tab control fails when the page it removes holds the focus.
+            this.documentTabControl.Focus();
+            CurrentTab().Remove();
+            // There is always a current document: the last one closed leaves a new one.
+            if (appTabs.Count == 0)
+            {
+                new EditorTab(this.documentTabControl, this.textBoxMenu, this.appTabs, this);
+            }
+            documentTabControl_SelectedIndexChanged(this, EventArgs.Empty);
         }
 
         private void exitMenuItem_Click(object sender, EventArgs e)
