@@ -58,10 +58,15 @@ namespace TextEditor
             this.textBoxMenu.Items.Add("Select All", null, selectAllMenuItem_Click);
 
             // The EditorTab adds its own page and list entry.
-            new EditorTab(this.documentTabControl, this.textBoxMenu, this.appTabs, this);
+            NewTab();
 
             this.Shown += txtEditForm_Shown;
             this.Activated += txtEditForm_Activated;
+        }
+
+        private EditorTab NewTab()
+        {
+            return new EditorTab(this.documentTabControl, this.textBoxMenu, this.appTabs, this);
         }
 
         internal bool IsRichText()
@@ -98,7 +103,7 @@ namespace TextEditor
 
         internal void OpenFile(string path)
         {
-            LoadFile(new EditorTab(this.documentTabControl, this.textBoxMenu, this.appTabs, this), path);
+            LoadFile(NewTab(), path);
         }
 
         private void LoadFile(EditorTab tab, string path)
@@ -153,7 +158,7 @@ namespace TextEditor
 
         private void newMenuItem_Click(object sender, EventArgs e)
         {
-            new EditorTab(this.documentTabControl, this.textBoxMenu, this.appTabs, this);
+            NewTab();
         }
 
         private void openMenuItem_Click(object sender, EventArgs e)
@@ -194,7 +199,7 @@ namespace TextEditor
             // There is always a current document: the last one closed leaves a new one.
             if (appTabs.Count == 0)
             {
-                new EditorTab(this.documentTabControl, this.textBoxMenu, this.appTabs, this);
+                NewTab();
             }
             documentTabControl_SelectedIndexChanged(this, EventArgs.Empty);
         }
