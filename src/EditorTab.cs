@@ -242,20 +242,20 @@ namespace TextEditor
 
            //if the last two chars in the code box is not a \n, add it!
             int selectStart = text.SelectionStart;
-            // Takes the text from the caret to the end, so the padding check looks only at what
-            // follows the caret.
-            string substring = text.Text.Substring(selectStart);
+            // Looks at the end of the whole text, so the padding is added once and not again
+            // each time the caret reaches the end.
+            string substring = text.Text;
             if (!substring.EndsWith("\n\n"))
             {
-                if (substring == "\n")
+                if (substring.EndsWith("\n"))
                 {
-                    text.Text += "\n";
+                    text.AppendText("\n");
                 }
                 else
                 {
-                    // Setting Text moves the caret, so the selection start saved earlier is put
+                    // Appending moves the caret, so the selection start saved earlier is put
                     // back below.
-                    text.Text += "\n\n";
+                    text.AppendText("\n\n");
                 }
                 text.Select(selectStart, 0);
             }

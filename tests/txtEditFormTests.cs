@@ -64,6 +64,20 @@ public class txtEditFormTests : IDisposable
         Assert.Equal("Untitled Document", form.appTabs.Single().Title());
         Assert.True(form.appTabs.Single().IsSelected());
         Assert.StartsWith("1\n2\n", form.lineNumberTxt.Text);
+
+        // Refreshing with the caret at the end pads the text once and keeps its formatting.
+        RichTextBox box = form.CurrentTab().TextBox();
+        box.Text = "abc";
+        box.SelectAll();
+        box.SelectionFont = new System.Drawing.Font(box.Font, System.Drawing.FontStyle.Bold);
+        for (int i = 0; i < 2; i++)
+        {
+            box.Select(box.TextLength, 0);
+            form.CurrentTab().updateNumberLabel();
+        }
+        Assert.Equal("abc\n\n", box.Text);
+        box.Select(0, 1);
+        Assert.True(box.SelectionFont.Bold);
     }
 
     [Fact]
