@@ -203,17 +203,13 @@ namespace TextEditor
         internal void updateNumberLabel()
         {
             mainForm.lineNumberTxt.Text = "";
-            Point pos = new Point(0, 0);
-            int First_Index = this.text.GetCharIndexFromPosition(pos);
-            int First_Line = this.text.GetLineFromCharIndex(First_Index);
 
             // The point at the bottom edge of the box gives the last visible line, and one is
             // added to make it a one-based line number.
-            pos = new Point(0, this.text.Height);
+            Point pos = new Point(0, this.text.Height);
             int Last_Index = this.text.GetCharIndexFromPosition(pos);
 
             int Last_Line = this.text.GetLineFromCharIndex(Last_Index) + 1;
-            int realLastLine = Last_Line;
 
             // Counts how many whole lines fit in the box, for example 300 pixels of client height
             // with a 15 pixel font gives 20.
@@ -223,7 +219,7 @@ namespace TextEditor
             bool lastLineCorrect = false;
             // With the last visible line at 45 and 20 lines fitting, this writes 26 to 45,
             // building the list upward from the bottom.
-            for (int i = realLastLine; i != Last_Line - heightOfTxtBox && Last_Line - heightOfTxtBox > 0; i--)
+            for (int i = Last_Line; i != Last_Line - heightOfTxtBox && Last_Line - heightOfTxtBox > 0; i--)
             {
                 lastLineCorrect = true;
                 mainForm.lineNumberTxt.Text = i + "\n" + mainForm.lineNumberTxt.Text;
@@ -244,10 +240,9 @@ namespace TextEditor
             int selectStart = text.SelectionStart;
             // Looks at the end of the whole text, so the padding is added once and not again
             // each time the caret reaches the end.
-            string substring = text.Text;
-            if (!substring.EndsWith("\n\n"))
+            if (!text.Text.EndsWith("\n\n"))
             {
-                if (substring.EndsWith("\n"))
+                if (text.Text.EndsWith("\n"))
                 {
                     text.AppendText("\n");
                 }
