@@ -63,7 +63,7 @@ namespace TextEditor
             this.documentTabControl.SelectedIndex = Index();
             
             //add scroll event
-            this.text.VScroll += new System.EventHandler(this.text_VScroll);
+            this.text.VScroll += this.text_VScroll;
 
             documentTabControl.SelectTab(tab);
             // Marks every other registered editor as unselected; this one keeps its default of
@@ -87,14 +87,14 @@ namespace TextEditor
                 }
                 else
                 {
-                    System.Windows.Forms.MessageBox.Show("The document must be saved prior to viewing in the browser.", "Jalmeto Text Editor");
+                    MessageBox.Show("The document must be saved prior to viewing in the browser.", "Jalmeto Text Editor");
                     htmlTabControl.SelectTab(textTab);
                 }
             }
             else
             {
                 // The line number box is shown again only when the form is not in rich text mode.
-                if (!(mainForm.IsRichText()))
+                if (!mainForm.IsRichText())
                 {
                     mainForm.lineNumberTxt.Visible = true;
                 }
